@@ -4,12 +4,24 @@ namespace welsaRio
 	using System.Collections.Generic;
 	using System.IO;
 	using System.Linq;
+	using System.Security;
+	using System.Text.RegularExpressions;
 	using System.Windows.Forms;
+	using System.Xml;
 	using pelritoDesktopCoordSys;
 
 	public partial class JFLtoASCII
 	{
 		public delegate void eProgressEventHandler(string sMSG);
+
+		private bool _bIgnoreDXFText = false;
+		private bool _bExportToFormSpec = false;
+		private bool _bAPPENDDXFGEOMTYPE = false;
+		private bool _bUseSingleCADLayer = false;
+		private bool _bRemoveCSVFeildNameSpaces = false;
+		private bool _bDuplicateFOIDonImport = false;
+		private bool _bRemove2DLayerPrefix = false;
+		private string _sFoidCompanyPrefix = "";
 
 		/// <summary>
 		/// The completed JFL is scanned for Animal features. Only those with a completed line and
@@ -66,9 +78,7 @@ namespace welsaRio
 			pelritoUtils.logtofile("JFL Read:" + sCompletedJFLLines.Length);
 			string sUser = "";
 			string sJobID = "";
-			// The user and job ID are passed here in the opposite order to ProduceReturnsXML. Both
-			// call GetFirstUser with the same parameter positions.
-			if (!GetFirstUser(sCompletedJFLLines, ref sUser, ref sJobID)) return;
+			if (!GetFirstUser(sCompletedJFLLines, ref sJobID, ref sUser)) return;
 			pelritoUtils.logtofile("JFL examine:" + sUser + " " + sJobID);
 			sXML = sXML.Replace("<TESTID>", sJobID);
 			string sSourceJFL = sCompanyRoot + @"\TransferQueue\HTTPSent\" + sUser + @"\" + sJobID + ".JFL";
@@ -82,6 +92,65 @@ namespace welsaRio
 				pelritoUtils.logtofile("Source Read:" + sSourceJFLLines.Length);
 			}
 			ProduceReturnsXML(sSourceJFLLines, sCompletedJFLLines, sCompanyRoot, sXML);
+		}
+
+		/// <summary>
+		/// The job ID from the first line with a _JOBID, and the user from the first line with a _USER.
+		/// </summary>
+		private bool GetFirstUser(string[] sLines, ref string sJobID, ref string sUser)
+		{
+			foreach (string line in sLines)
+			{
+				if (sJobID.Equals("")) sJobID = pelritoUtils.ExtractJSONfield("_JOBID", line);
+				if (sUser.Equals("")) sUser = pelritoUtils.ExtractJSONfield("_USER", line);
+			}
+			return !sJobID.Equals("") && !sUser.Equals("");
+		}
+
+		private string FindCompletedLine(string sFOID, string[] sLines)
+		{
+			foreach (string line in sLines)
+			{
+				if (pelritoUtils.ExtractJSONfield("_FOID", line).Equals(sFOID)) return line;
+			}
+			return "";
+		}
+
+		/// <summary>
+		/// Returns a boxed string, one animal element with a child element for each data pair of the
+		/// line, the pairs whose names do not start with _.
+		/// </summary>
+		private object CompileXMLEntry(string sLine, string sCompanyRoot, int iNumber)
+		{
+			string sEntry = "<animal number=\"" + iNumber + "\" foid=\"" + SecurityElement.Escape(pelritoUtils.ExtractJSONfield("_FOID", sLine)) + "\">";
+			foreach (Match m in Regex.Matches(sLine, "\"([^\"]*)\":\"([^\"]*)\""))
+			{
+				string sName = XmlConvert.EncodeLocalName(m.Groups[1].Value);
+				if (!sName.StartsWith("_")) sEntry = sEntry + "<" + sName + ">" + SecurityElement.Escape(m.Groups[2].Value) + "</" + sName + ">";
+			}
+			return sEntry + "</animal>";
+		}
+
+		/// <summary>
+		/// Returns a boxed string, the summary: the Animal features in the sent JFL, left out when it
+		/// was not found, and the number tested.
+		/// </summary>
+		private object CompileXMLHeader(string[] sSourceLines, string[] sCompletedLines, int iTested, string sCompanyRoot)
+		{
+			string sSummary = "<summary>";
+			if (sSourceLines != null) sSummary = sSummary + "<sent>" + sSourceLines.Count(line => pelritoUtils.ExtractJSONfield("_CLASS", line).Equals("Animal")) + "</sent>";
+			return sSummary + "<tested>" + iTested + "</tested></summary>";
+		}
+
+		/// <summary>
+		/// Writes a job status command, a new file for each, into the Commands folder beside the program.
+		/// </summary>
+		private void DropJobStatusUpdateCommand(string sFolder, string sUser, string sStatus)
+		{
+			string sCommands = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Commands");
+			Directory.CreateDirectory(sCommands);
+			string sCommand = "{" + pelritoUtils.mkJSONpair("folder", sFolder) + "," + pelritoUtils.mkJSONpair("user", sUser) + "," + pelritoUtils.mkJSONpair("status", sStatus) + "}";
+			File.WriteAllText(Path.Combine(sCommands, Guid.NewGuid() + ".JSON"), sCommand);
 		}
 
 
