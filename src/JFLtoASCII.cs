@@ -272,6 +272,7 @@ namespace welsaRio
 		/// <summary>
 		/// Reads every .TXT file in the CSVs folder next to sXLS and writes them all into one JFL.
 		/// That file is named from the first Scheme Name row and the current date.
+		/// Without a CSVs folder, or a Scheme Name row before the first repair, it returns false.
 		/// </summary>
 		public bool Convert1DRepairDesignToJFL(string sXLS, ref string sTargetJFL, string sNetworkJFL)
 		{
@@ -292,7 +293,7 @@ namespace welsaRio
 				{
 					string id = pelritoUtils.getCSVField(0, line, "\t");
 					// Only the first Scheme Name row opens the writer. A design row that comes
-					// before it has no writer to write to.
+					// before it has no writer to write to, and the job returns false.
 					if (id.Contains("Scheme Name") && !bFirstTime)
 					{
 						sJobID = pelritoUtils.getCSVField(1, line, "\t");
@@ -379,6 +380,7 @@ namespace welsaRio
 								string sSegment = FindNetworkSegment(id1, sNetwork, sLastLayerItem);
 								if (!sSegment.Equals(""))
 								{
+									if (sw == null) return false;
 									// Each new section is written once, restyled yellow, before
 									// its repairs so that it shows as context. The cached copy
 									// keeps the restyled text, and matching still works on
@@ -409,6 +411,7 @@ namespace welsaRio
 							}
 							if (!sGeom.Equals(""))
 							{
+								if (sw == null) return false;
 								string jobAttribute = "{";
 								jobAttribute = jobAttribute + pelritoUtils.mkJSONpair("_FOID", uniq) + ",";
 								jobAttribute = jobAttribute + pelritoUtils.mkJSONpair("_CLASS", sClass) + ",";
@@ -438,6 +441,7 @@ namespace welsaRio
 					i++;
 				}
 			}
+			if (sw == null) return false;
 			sw.Close();
 			return true;
 		}

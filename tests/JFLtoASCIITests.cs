@@ -56,11 +56,17 @@ namespace welsaRio.Tests
 		}
 
 		[Fact]
-		public void Convert1DRepairDesignToJFL_ReturnsFalseWithoutCSVsFolder()
+		public void Convert1DRepairDesignToJFL_ReturnsFalseWithoutCSVsFolderOrSchemeNameFirst()
 		{
 			string sFolder = NewFolder();
-			File.WriteAllText(Path.Combine(sFolder, "network.JFL"), "");
+			File.WriteAllText(Path.Combine(sFolder, "network.JFL"), "{\"_GEOM\":\"LINESTRING(0 0,0 100)\",\"sect_label\":\"A38/100\"},");
 			string sTargetJFL = Path.Combine(sFolder, "target.JFL");
+			Assert.False(new JFLtoASCII().Convert1DRepairDesignToJFL(Path.Combine(sFolder, "sheet.xls"), ref sTargetJFL, Path.Combine(sFolder, "network.JFL")));
+			Directory.CreateDirectory(Path.Combine(sFolder, "CSVs"));
+			Assert.False(new JFLtoASCII().Convert1DRepairDesignToJFL(Path.Combine(sFolder, "sheet.xls"), ref sTargetJFL, Path.Combine(sFolder, "network.JFL")));
+			File.WriteAllLines(Path.Combine(sFolder, "CSVs", "Sheet1.TXT"), new[] { "A38/100\t20\tCL1\tNSWP\tPothole\tHigh\t\tpatch\t2\t1", "Scheme Name\tA38" });
+			Assert.False(new JFLtoASCII().Convert1DRepairDesignToJFL(Path.Combine(sFolder, "sheet.xls"), ref sTargetJFL, Path.Combine(sFolder, "network.JFL")));
+			File.WriteAllLines(Path.Combine(sFolder, "CSVs", "Sheet1.TXT"), new[] { "A38/100\\nA38/100\t\tCL1\t\tRutting\tMed\t\tline\t4\t1" });
 			Assert.False(new JFLtoASCII().Convert1DRepairDesignToJFL(Path.Combine(sFolder, "sheet.xls"), ref sTargetJFL, Path.Combine(sFolder, "network.JFL")));
 		}
 
