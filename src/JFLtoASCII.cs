@@ -45,7 +45,7 @@ namespace welsaRio
 					if (sCompleteLine.Equals("")) bComplete = false;
 					if (!(pelritoUtils.ToInt(pelritoUtils.ExtractJSONfield("InitialSkinA", sCompleteLine)) > 0)) bComplete = false;
 					pelritoUtils.logtofile(sFOID + " " + bComplete);
-					string sBody = (CompileXMLEntry(sCompleteLine, sCompanyRoot, bComplete ? dSkinCount + 1 : -1) as string);
+					string sBody = CompileXMLEntry(sCompleteLine, sCompanyRoot, bComplete ? dSkinCount + 1 : -1);
 					if (bComplete)
 					{
 						swXML.WriteLine(sBody);
@@ -54,7 +54,7 @@ namespace welsaRio
 				}
 			}
 			pelritoUtils.logtofile("Body done");
-			string sXMLsummary = (CompileXMLHeader(sSourceJFLLines, sCompletedJFLLines, dSkinCount, sCompanyRoot) as string);
+			string sXMLsummary = CompileXMLHeader(sSourceJFLLines, sCompletedJFLLines, dSkinCount, sCompanyRoot);
 			pelritoUtils.logtofile("Summary Done");
 			swXML.WriteLine(sXMLsummary);
 			swXML.WriteLine("</test>");
@@ -117,10 +117,10 @@ namespace welsaRio
 		}
 
 		/// <summary>
-		/// Returns a boxed string, one animal element with a child element for each data pair of the
+		/// One animal element with a child element for each data pair of the
 		/// line, the pairs whose names do not start with _.
 		/// </summary>
-		private object CompileXMLEntry(string sLine, string sCompanyRoot, int iNumber)
+		private string CompileXMLEntry(string sLine, string sCompanyRoot, int iNumber)
 		{
 			string sEntry = "<animal number=\"" + iNumber + "\" foid=\"" + SecurityElement.Escape(pelritoUtils.ExtractJSONfield("_FOID", sLine)) + "\">";
 			foreach (Match m in Regex.Matches(sLine, "\"([^\"]*)\":\"([^\"]*)\""))
@@ -132,10 +132,10 @@ namespace welsaRio
 		}
 
 		/// <summary>
-		/// Returns a boxed string, the summary: the Animal features in the sent JFL, left out when it
+		/// The summary: the Animal features in the sent JFL, left out when it
 		/// was not found, and the number tested.
 		/// </summary>
-		private object CompileXMLHeader(string[] sSourceLines, string[] sCompletedLines, int iTested, string sCompanyRoot)
+		private string CompileXMLHeader(string[] sSourceLines, string[] sCompletedLines, int iTested, string sCompanyRoot)
 		{
 			string sSummary = "<summary>";
 			if (sSourceLines != null) sSummary = sSummary + "<sent>" + sSourceLines.Count(line => pelritoUtils.ExtractJSONfield("_CLASS", line).Equals("Animal")) + "</sent>";
@@ -201,10 +201,10 @@ namespace welsaRio
 		}
 
 		/// <summary>
-		/// Returns a boxed double, the lateral offset from the segment line in metres. Positive
+		/// The lateral offset from the segment line in metres. Positive
 		/// values are offside and negative values are nearside.
 		/// </summary>
-		private object EstimateRepairOffset(string sLane, string sLocation)
+		private double EstimateRepairOffset(string sLane, string sLocation)
 		{
 			double dWPOffset = 0;
 			double dLaneWidth = 3.5;
@@ -342,7 +342,7 @@ namespace welsaRio
 							string sClass = "RepairDesign";
 							string sStyle = "";
 							string sSegs = "";
-							double dWPOffset = Convert.ToDouble(EstimateRepairOffset(sAlteredLane, position));
+							double dWPOffset = EstimateRepairOffset(sAlteredLane, position);
 							id1 = id1.Replace("\\n", ",");
 							// A comma in the ID, after backslash-n is turned into a comma, means
 							// the repair spans several sections. It is drawn as a line at the lane
