@@ -49,7 +49,7 @@ namespace welsaRio
 					if (bComplete)
 					{
 						swXML.WriteLine(sBody);
-						if (bComplete) dSkinCount++;
+						dSkinCount++;
 					}
 				}
 			}
@@ -196,8 +196,7 @@ namespace welsaRio
 			ptsRepairExtents.Add(p2);
 			ptsRepairExtents.Add(p3);
 			ptsRepairExtents.Add(p4);
-			string sGeom = pelritoMaths.PolyLinetoWKT(ptsRepairExtents, true);
-			return sGeom;
+			return pelritoMaths.PolyLinetoWKT(ptsRepairExtents, true);
 		}
 
 		/// <summary>
@@ -242,12 +241,10 @@ namespace welsaRio
 
 		/// <summary>
 		/// Samples ptsSegment at dInterval along its length, shifted by dOffset, and appends the
-		/// points to ptsTotal so that several segments join into one line. The return value is
-		/// always 0.
+		/// points to ptsTotal so that several segments join into one line.
 		/// </summary>
-		private int AppendSegmentsAtOffset(List<pelritoMaths.dPT3d> ptsTotal, List<pelritoMaths.dPT3d> ptsSegment, double dInterval, double dOffset)
+		private void AppendSegmentsAtOffset(List<pelritoMaths.dPT3d> ptsTotal, List<pelritoMaths.dPT3d> ptsSegment, double dInterval, double dOffset)
 		{
-			int dCount = 0;
 			double dSegTotal = pelritoMaths.CalcTotalLength(ptsSegment, false);
 			// Only the first segment adds a start point. Later segments continue from the previous
 			// segment's end point, so the joint is not added twice.
@@ -256,17 +253,13 @@ namespace welsaRio
 				// The 0.01 inset at each end keeps the sample inside the segment, where the
 				// bearing at an endpoint would be undefined. For example, a 25 m segment at 10 m
 				// intervals gives points at 0.01, 10, 20 and 24.99.
-				pelritoMaths.dPT3d dPT = pelritoMaths.CalcXYDownLine(ptsSegment, 0.01, dOffset);
-				ptsTotal.Add(dPT);
+				ptsTotal.Add(pelritoMaths.CalcXYDownLine(ptsSegment, 0.01, dOffset));
 			}
 			for (double i = dInterval; i < dSegTotal; i += dInterval)
 			{
-				pelritoMaths.dPT3d dPT = pelritoMaths.CalcXYDownLine(ptsSegment, i, dOffset);
-				ptsTotal.Add(dPT);
+				ptsTotal.Add(pelritoMaths.CalcXYDownLine(ptsSegment, i, dOffset));
 			}
-			pelritoMaths.dPT3d dPT001 = pelritoMaths.CalcXYDownLine(ptsSegment, dSegTotal - 0.01, dOffset);
-			ptsTotal.Add(dPT001);
-			return dCount;
+			ptsTotal.Add(pelritoMaths.CalcXYDownLine(ptsSegment, dSegTotal - 0.01, dOffset));
 		}
 
 		/// <summary>
@@ -288,7 +281,6 @@ namespace welsaRio
 			foreach (var sCSVFile in sCSVs)
 			{
 				string[] sCSVLines = File.ReadAllLines(sCSVFile);
-				int i = 1;
 				foreach (var line in sCSVLines)
 				{
 					string id = pelritoUtils.getCSVField(0, line, "\t");
@@ -388,8 +380,7 @@ namespace welsaRio
 									if (!sSegment.Equals(sLastLayerItem))
 									{
 										sLastLayerItem = sSegment.Replace("Blue,3", "Yellow,7");
-										bool nabe2021 = true; //Don not remove
-										if (nabe2021) sw.WriteLine(sLastLayerItem);
+										sw.WriteLine(sLastLayerItem);
 									}
 									string surveyGeom = pelritoUtils.ExtractJSONfield("_GEOM", sSegment);
 									List<pelritoMaths.dPT3d> ptsTargetClassic = new List<pelritoMaths.dPT3d>();
@@ -438,7 +429,6 @@ namespace welsaRio
 							}
 						}
 					}
-					i++;
 				}
 			}
 			if (sw == null) return false;
