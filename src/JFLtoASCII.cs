@@ -33,7 +33,7 @@ namespace welsaRio
 			StreamWriter swXML = new StreamWriter(sXML);
 			string sXMLbody = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + Environment.NewLine + "<test>";
 			swXML.WriteLine(sXMLbody);
-			int dSkinCount = 0;
+			int iSkinCount = 0;
 			foreach (string line in sCompletedJFLLines)
 			{
 				string sFOID = pelritoUtils.ExtractJSONfield("_FOID", line);
@@ -45,16 +45,16 @@ namespace welsaRio
 					if (sCompleteLine.Equals("")) bComplete = false;
 					if (!(pelritoUtils.ToInt(pelritoUtils.ExtractJSONfield("InitialSkinA", sCompleteLine)) > 0)) bComplete = false;
 					pelritoUtils.logtofile(sFOID + " " + bComplete);
-					string sBody = CompileXMLEntry(sCompleteLine, sCompanyRoot, bComplete ? dSkinCount + 1 : -1);
+					string sBody = CompileXMLEntry(sCompleteLine, sCompanyRoot, bComplete ? iSkinCount + 1 : -1);
 					if (bComplete)
 					{
 						swXML.WriteLine(sBody);
-						dSkinCount++;
+						iSkinCount++;
 					}
 				}
 			}
 			pelritoUtils.logtofile("Body done");
-			string sXMLsummary = CompileXMLHeader(sSourceJFLLines, sCompletedJFLLines, dSkinCount, sCompanyRoot);
+			string sXMLsummary = CompileXMLHeader(sSourceJFLLines, sCompletedJFLLines, iSkinCount, sCompanyRoot);
 			pelritoUtils.logtofile("Summary Done");
 			swXML.WriteLine(sXMLsummary);
 			swXML.WriteLine("</test>");
@@ -160,11 +160,11 @@ namespace welsaRio
 		/// </summary>
 		private string FindNetworkSegment(string sSegmentID, string[] sNetworkLines, string sCurrentSection)
 		{
-			string sNewCurrentSection;
+			string sCurrentLabel;
 			if (!sCurrentSection.Equals(""))
 			{
-				sNewCurrentSection = pelritoUtils.ExtractJSONfield("sect_label", sCurrentSection);
-				if (sNewCurrentSection.Equals(sSegmentID)) return sCurrentSection;
+				sCurrentLabel = pelritoUtils.ExtractJSONfield("sect_label", sCurrentSection);
+				if (sCurrentLabel.Equals(sSegmentID)) return sCurrentSection;
 			}
 			foreach (var line in sNetworkLines)
 			{
@@ -333,7 +333,7 @@ namespace welsaRio
 							double dLength = pelritoUtils.ToDouble(length);
 							string sClass = "RepairDesign";
 							string sStyle = "";
-							string sSegs = "";
+							string sEndChain = "";
 							double dWPOffset = EstimateRepairOffset(sAlteredLane, position);
 							id1 = id1.Replace("\\n", ",");
 							// A comma in the ID, after backslash-n is turned into a comma, means
@@ -362,7 +362,7 @@ namespace welsaRio
 								if (repStrategy.Contains("stud")) sStyle = "Blue,11";
 								sGeom = pelritoMaths.PolyLinetoWKT(ptsTargetClassicTotal, false);
 								rd = "0.0";
-								sSegs = pelritoMaths.CalcTotalLength(ptsTargetClassicTotal, false).ToString("0.0");
+								sEndChain = pelritoMaths.CalcTotalLength(ptsTargetClassicTotal, false).ToString("0.0");
 							}
 							else if (pelritoUtils.ToDouble(rd) > 0)
 							{
@@ -397,7 +397,7 @@ namespace welsaRio
 										dWidth = dtemp;
 									}
 									sGeom = MkRepairPoly(ptStart, dBrg, dLength, dWidth);
-									sSegs = (dStart + dLength).ToString("0.0");
+									sEndChain = (dStart + dLength).ToString("0.0");
 								}
 							}
 							if (!sGeom.Equals(""))
@@ -410,7 +410,7 @@ namespace welsaRio
 								jobAttribute = jobAttribute + pelritoUtils.mkJSONpair("_STYLE", sStyle) + ",";
 								jobAttribute = jobAttribute + pelritoUtils.mkJSONpair("SectionID", id1) + ",";
 								jobAttribute = jobAttribute + pelritoUtils.mkJSONpair("start_chain", rd) + ",";
-								jobAttribute = jobAttribute + pelritoUtils.mkJSONpair("end_chain", sSegs) + ",";
+								jobAttribute = jobAttribute + pelritoUtils.mkJSONpair("end_chain", sEndChain) + ",";
 								jobAttribute = jobAttribute + pelritoUtils.mkJSONpair("Area", (dWidth * dLength).ToString("0.00")) + ",";
 								jobAttribute = jobAttribute + pelritoUtils.mkJSONpair("Depth", length) + ",";
 								jobAttribute = jobAttribute + pelritoUtils.mkJSONpair("RepStrategy", repStrategy) + ",";
